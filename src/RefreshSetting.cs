@@ -1,0 +1,15 @@
+using System.Windows.Forms;
+using Ionic.Zip;
+
+namespace velvitra
+{
+    /// <summary>
+    /// MainState.setDefault starts with Off.
+    /// </summary>
+    public enum RefreshSetting
+    {
+        Off,
+        Once,
+        Always
+    }
+}

@@ -1,0 +1,15 @@
+using System.Windows.Forms;
+using Ionic.Zip;
+
+namespace velvitra
+{
+    /// <summary>
+    /// Parse outcomes: failed, value unchanged, or value updated.
+    /// </summary>
+    public enum parseResult
+    {
+        Error,
+        NoUpdateVal,
+        UpdatedVal
+    }
+}
