@@ -42,3 +42,93 @@ namespace velvitra
         }
     }
 }
+
+namespace velvitra
+{
+    public class ByteData
+    {
+        public byte[] data;
+    }
+
+    /// <summary>
+    /// The 13-byte image header: type (1 byte), version, image length and CRC-32 of the image,
+    /// each a big-endian UInt32.
+    /// </summary>
+    public class FirmwareHeader
+    {
+        public const int SIZE = 13;
+        public COM_FTYPE type;
+        public UInt32 version;
+        public UInt32 length;
+        public UInt32 crc;
+
+        public byte[] toByteArray()
+        {
+            byte[] b = new byte[SIZE];
+            b[0] = (byte)type;
+            UInt32[] fields = { version, length, crc };
+            for (int i = 0; i < fields.Length; i++)
+            {
+                for (int j = 0; j < 4; j++)
+                {
+                    b[1 + i * 4 + j] = (byte)(fields[i] >> (24 - j * 8));
+                }
+            }
+            return b;
+        }
+    }
+
+    /// <summary>
+    /// An image for the bootloader: the header, then the image. The header must match the image's
+    /// length and CRC, else the constructor throws InvalidDataException.
+    /// </summary>
+    public class FirmwareFile
+    {
+        public const int BLOCKSIZE = 128;
+        public FirmwareHeader header = new FirmwareHeader();
+        public COM_FTYPE fileType;
+        public UInt32 version;
+        private byte[] image;
+
+        public FirmwareFile(byte[] content)
+        {
+            if (content.Length < FirmwareHeader.SIZE)
+                throw new System.IO.InvalidDataException("File is shorter than its header");
+            header.type = (COM_FTYPE)content[0];
+            header.version = readUInt32(content, 1);
+            header.length = readUInt32(content, 5);
+            header.crc = readUInt32(content, 9);
+            image = new byte[content.Length - FirmwareHeader.SIZE];
+            Array.Copy(content, FirmwareHeader.SIZE, image, 0, image.Length);
+            if (header.type != COM_FTYPE.FILETYPE_FIRMWARE && header.type != COM_FTYPE.FILETYPE_BOOTLOADER)
+                throw new System.IO.InvalidDataException("Unknown image type " + content[0]);
+            if (header.length != image.Length || header.crc != crc32.Crc32_CalcBuf(image, 0, (uint)image.Length))
+                throw new System.IO.InvalidDataException("Header does not match the image (length or CRC)");
+            fileType = header.type;
+            version = header.version;
+        }
+
+        private static UInt32 readUInt32(byte[] b, int index)
+        {
+            return (UInt32)((b[index] << 24) | (b[index + 1] << 16) | (b[index + 2] << 8) | b[index + 3]);
+        }
+
+        /// <summary>
+        /// Block n: its 3-byte big-endian image offset, then up to 128 image bytes. Null past the
+        /// end of the image or for another type.
+        /// </summary>
+        public ByteData getBlock(COM_FTYPE type, UInt16 n)
+        {
+            int offset = n * BLOCKSIZE;
+            if (type != fileType || offset >= image.Length)
+                return null;
+            int count = Math.Min(BLOCKSIZE, image.Length - offset);
+            byte[] data = new byte[3 + count];
+            data[0] = (byte)(offset >> 16);
+            data[1] = (byte)(offset >> 8);
+            data[2] = (byte)offset;
+            Array.Copy(image, offset, data, 3, count);
+            return new ByteData() { data = data };
+        }
+    }
+}

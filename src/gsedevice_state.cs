@@ -18,6 +18,7 @@ public enum deviceState
     NormalMode,
     RescueMode,
     BootFailed,
+    empty,
 }
 
 namespace velvitra

@@ -390,7 +390,7 @@ namespace velvitra
             switch (commandObj.cmd)
             {
                 case COMMAND.SendConfig:
-                m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "Handle Command: SendConfig\r\n");
+                m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "Handle Command: SendConfig\r\n", false);
                 if (device.state == deviceState.TestMode)
                     {
                         if (commandObj.cfg != null)
@@ -401,7 +401,7 @@ namespace velvitra
                     break;
 
                 case COMMAND.SendFirmware:
-                    m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "Handle Command: SendFirmware\r\n");
+                    m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "Handle Command: SendFirmware\r\n", false);
                     if ((device.state == deviceState.TestMode) || (device.state == deviceState.RescueMode))
                     {
                         if (commandObj.bundle != null)
@@ -412,7 +412,7 @@ namespace velvitra
                     break;
 
                 case COMMAND.SetOutputs:
-                    m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "Handle Command: SetOutputs\r\n");
+                    m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "Handle Command: SetOutputs\r\n", false);
                     if (device.state == deviceState.TestMode)
                     {
                         if(commandObj.outputs != null)
@@ -424,7 +424,7 @@ namespace velvitra
                     
                 
                 case COMMAND.RestartDevice:
-                    m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "Handle Command: ResetDevice\r\n");
+                    m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "Handle Command: ResetDevice\r\n", false);
                     if ((device.state == deviceState.TestMode) || (device.state == deviceState.NormalMode))
                     {
                         device.isSynched = false;
@@ -438,7 +438,7 @@ namespace velvitra
 
                 
                 case COMMAND.SetDefaultHomeServer:
-                    m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "Handle Command: SetDefaultHomeServer\r\n");
+                    m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "Handle Command: SetDefaultHomeServer\r\n", false);
                     if (device.state == deviceState.TestMode)
                     {
                         device.isSynched = false;
@@ -999,7 +999,7 @@ namespace velvitra
         private void taskEntry()
         {
             device.resetDeviceInfo();
-            m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "Worker thread started\r\n");
+            m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "Worker thread started\r\n", false);
             m_Form1.BeginInvoke(m_Form1.m_DelegateDeviceStatusChanged, device);
 
             // This thread's loop will repeat until the event is signaled
@@ -1046,14 +1046,14 @@ namespace velvitra
                             if (device.RequestedState == deviceState.NormalMode)
                             {
                                 _serial.Send("0");    //Enter normal mode
-                                m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "Sending 0 to set Normal-mode\r\n");
+                                m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "Sending 0 to set Normal-mode\r\n", false);
 
                                 device.state = deviceState.TestModeSelected;
                             }
                             else
                             {
                                 _serial.Send("4");    //Enter test mode
-                                m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "Sending 4 to set Test-mode\r\n");
+                                m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "Sending 4 to set Test-mode\r\n", false);
 
                                 device.state = deviceState.TestModeSelected;
                             }
@@ -1125,7 +1125,7 @@ namespace velvitra
                     device.resetDeviceInfo();
                     device.state = deviceState.Disconnected;
                     m_Form1.BeginInvoke(m_Form1.m_DelegateDeviceStatusChanged, device);
-                    m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "\r\n" + ex.Message + "\r\n");
+                    m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "\r\n" + ex.Message + "\r\n", false);
 
                     _serial.closePort();
                 }
@@ -1136,7 +1136,7 @@ namespace velvitra
                 }
                 catch (InvalidResponseException ex)
                 {
-                    m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "\r\n" + ex.Message + "\r\n");
+                    m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "\r\n" + ex.Message + "\r\n", false);
                 }
                 catch (CommandException ex)
                 {
@@ -1150,7 +1150,7 @@ namespace velvitra
                     device.resetDeviceInfo();
                     device.state = deviceState.Waiting;
                     m_Form1.BeginInvoke(m_Form1.m_DelegateDeviceStatusChanged, device);
-                    m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "\r\n" + ex.Message + "\r\n");
+                    m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "\r\n" + ex.Message + "\r\n", false);
                 }
                 // Every command is cleared after one pass, whether it ran, was refused by the
                 // state checks, or threw. Any exception leaves success false, so the UI gets

@@ -21,7 +21,7 @@ namespace velvitra
     }
 
     public delegate void DelegateCommandComplete(bool result, String text);
-    public delegate void DelegateDebugPrintout(String str);
+    public delegate void DelegateDebugPrintout(String str, bool upgradeStopped);
     public delegate void DelegatFirmwareSendFileProgress(int currentFile, int filecount, UPDATESTAE state);
     public delegate void DelegatFirmwareUpdatePrintout(String str);
     public delegate void DelegateDeviceStatusChanged(gsedevice device);
