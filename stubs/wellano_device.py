@@ -93,12 +93,11 @@ class Unit:
         self.send('WELLANO LTE Bootloader %s\r\n' % version_string(self.header(BL)[0]))
         self.send('BL: Waiting for serial data...\r\n')
         self.buf.clear()
-        if self.receive(1.0) and self.bootloader(3.0):
+        if self.bootloader(1.0, 3.0):
             raise Reboot()
         if not self.intact(FW):
             self.send('Boot failed\r\n')
-            while not self.bootloader(None):
-                pass
+            self.bootloader(None, None)
             raise Reboot()
         self.buf.clear()
         self.send('Enter mode within 3 seconds:\r\n')
@@ -125,12 +124,14 @@ class Unit:
         image, header = self.images[t]
         return header is not None and len(image) >= header[1] and zlib.crc32(bytes(image[:header[1]])) == header[2]
 
-    def bootloader(self, silence):
-        """Serves bootloader packets; True after a Reboot, False after silence s of silence.
-        With silence None it waits for ever and answers text lines with the boot failure."""
+    def bootloader(self, wait, silence):
+        """Serves bootloader packets: True after a Reboot, False when no packet came within wait
+        s, or silence s after the last. With wait None it serves for ever and answers each text
+        line with the boot failure."""
+        deadline = None if wait is None else time.time() + wait
         while True:
             while self.buf and self.buf[0] != 1:
-                if self.buf.pop(0) == ord('\n') and silence is None:
+                if self.buf.pop(0) == ord('\n') and wait is None:
                     self.send('Boot failed\r\n')
             if len(self.buf) >= 2 and self.buf[1] != 254:
                 del self.buf[0]
@@ -142,11 +143,11 @@ class Unit:
                     del self.buf[:count + 9]
                     if self.bootloader_packet(frame[3], frame[4:4 + count]):
                         return True
+                    deadline = None if silence is None else time.time() + silence
                 else:
                     del self.buf[0]
                 continue
-            if not self.receive(silence):
-                log('bootloader: silence, booting on')
+            if not self.receive(None if deadline is None else max(0, deadline - time.time())):
                 return False
 
     def bootloader_packet(self, ptype, payload):

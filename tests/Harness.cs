@@ -83,6 +83,11 @@ namespace velvitra.Tests
             Ui.Run(() => { action(form); return 0; });
         }
 
+        public T On<T>(Func<T> f)
+        {
+            return Ui.Run(f);
+        }
+
         public void Click(String name)
         {
             Ui.Run(() => { ((Button)form.Controls.Find(name, true)[0]).PerformClick(); return 0; });
@@ -111,7 +116,7 @@ namespace velvitra.Tests
             Stopwatch watch = Stopwatch.StartNew();
             while (!condition())
             {
-                Assert.True(watch.Elapsed.TotalSeconds < seconds, "Timed out waiting for " + what + "; debug log:\n" + Text("textBoxDebug"));
+                Assert.True(watch.Elapsed.TotalSeconds < seconds, "Timed out waiting for " + what + "; debug log:\n" + Text("textBoxDebug") + "\nunit log:\n" + Unit.last?.Log);
                 Thread.Sleep(100);
             }
         }
@@ -136,6 +141,7 @@ namespace velvitra.Tests
         public static readonly String Root = FindRoot();
         public readonly StringBuilder log = new StringBuilder();
         readonly Process process;
+        internal static Unit last;
 
         public Unit(params String[] args)
         {
@@ -146,6 +152,7 @@ namespace velvitra.Tests
                 RedirectStandardError = true,
             };
             process = Process.Start(info);
+            last = this;
             process.OutputDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };
             process.ErrorDataReceived += (s, e) => { lock (log) log.AppendLine(e.Data); };
             process.BeginOutputReadLine();
