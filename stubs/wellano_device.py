@@ -38,7 +38,6 @@ def log(*a):
 class Unit:
     def __init__(self, link, values, rescue):
         self.v = dict(values)
-        self.defaults = dict(values)
         self.rescue = rescue
         self.mode = None
         self.pending = {}                                       # bundle type -> version, applied at boot
@@ -254,7 +253,7 @@ class Unit:
             v['hs_address'] = arg
         elif name == ':HOMESERVER:DEFAULT' and arg == '1':
             for key in ('hs_address', 'hs_port', 'hs_iref'):
-                v[key] = self.defaults[key]
+                v[key] = DEFAULTS[key]
         elif name == ':FB2:SIM:PIN':
             if int(args[1]) < 0:
                 self.pin_bank.pop(args[0], None)
