@@ -36,19 +36,23 @@ namespace velvitra
             m_DelegateDeviceStatusChanged = new DelegateDeviceStatusChanged(DeviceStatusChanged);
             m_DelegateCommandComplete = new DelegateCommandComplete(CommandComplete);
 
-            progressFirmware = addProgressBar(panelFirmware, new Point(0, 160));
-            progressPower = addProgressBar(panelNormalMode, new Point(310, 22));
-            progressQuality = addProgressBar(panelNormalMode, new Point(310, 79));
+            progressFirmware = addProgressBar(listViewBundle);
+            progressPower = addProgressBar(labelPower);
+            progressQuality = addProgressBar(labelQuality);
 
             mainState = new MainState(panelHome);
             handler = new gsehandler(this);
             upgrade = new wellanoUpgrade(this);
         }
 
-        private customProgressBar addProgressBar(Panel parent, Point location)
+        /// <summary>
+        /// A bar under the given control, as wide as the rest of its panel, placed after the
+        /// designer's controls have been scaled.
+        /// </summary>
+        private customProgressBar addProgressBar(Control above)
         {
-            customProgressBar bar = new customProgressBar(location, new Size(parent == panelFirmware ? 640 : 320, 24));
-            parent.Controls.Add(bar.control);
+            customProgressBar bar = new customProgressBar(new Point(above.Left, above.Bottom + 6), new Size(above.Parent.Width - above.Left, 24));
+            above.Parent.Controls.Add(bar.control);
             return bar;
         }
 

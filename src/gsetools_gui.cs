@@ -50,7 +50,7 @@ namespace velvitra
         public String asInterval()
         {
             if (Double.IsNaN(min) || Double.IsNaN(max))
-                return "Unknwon";
+                return "Unknown";
             return String.Format("{0:0.0}dB to {1:0.0}dB", min, max);
         }
 
