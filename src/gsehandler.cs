@@ -295,7 +295,7 @@ namespace velvitra
                         }
                         else if ((updateModemFw.modemRevision < deviceModemFw.modemRevision) || (updateModemFw.applicationRevision < deviceModemFw.applicationRevision) || (updateModemFw.SoftwareVersion < deviceModemFw.SoftwareVersion))
                         {
-                            m_Form1.BeginInvoke(m_Form1.m_DelegatFirmwareUpdatePrintout, "Aborting - Installed MCU bootloader is newer then file in bundle\r\n");
+                            m_Form1.BeginInvoke(m_Form1.m_DelegatFirmwareUpdatePrintout, "Aborting - Installed Modem firmware is newer then file in bundle\r\n");
                             return false;
                         }
 
