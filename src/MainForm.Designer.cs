@@ -725,17 +725,17 @@ namespace velvitra
             // columnHeaderFile
             // 
             this.columnHeaderFile.Text = "File";
-            this.columnHeaderFile.Width = 300;
+            this.columnHeaderFile.Width = 250;
             // 
             // columnHeaderType
             // 
             this.columnHeaderType.Text = "Type";
-            this.columnHeaderType.Width = 150;
+            this.columnHeaderType.Width = 210;
             // 
             // columnHeaderVersion
             // 
             this.columnHeaderVersion.Text = "Version";
-            this.columnHeaderVersion.Width = 180;
+            this.columnHeaderVersion.Width = 170;
             // 
             // MainForm
             // 

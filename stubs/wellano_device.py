@@ -25,6 +25,11 @@ DEFAULTS = dict(
 FW, BL = 1, 2                                                   # image types of the bootloader
 ACK_READY, ACK_BUSY, READY, ERROR = 4, 5, 3, 6                  # upload reply types
 MODES = {'normal': 0, 'test': 1, 'rescue': 2}
+VALUE_QUERIES = {                                               # queries answered with a starting value
+    ':MODEM:IMEI?': 'imei', ':FS:HOMESERVER:IREF?': 'hs_iref', ':FS:HOMESERVER:PORT?': 'hs_port',
+    ':FS:HOMESERVER:ADDRESS?': 'hs_address', ':FB2:APN?': 'apn', ':DEVICE:TYPE?': 'type', ':DEVICE:HW?': 'hw',
+    ':DEVICE:FW:STR?': 'mcu_fw', ':DEVICE:BOOTLOADER:STR?': 'mcu_bl', ':FB1:SERIAL?': 'serial',
+    ':MODEM:BOOTLOADER:STR?': 'modem_bl', ':MODEM:FW:STR?': 'modem_fw'}
 
 
 class Reboot(Exception):
@@ -207,18 +212,6 @@ class Unit:
         registered = self.mode == 'normal' and self.sim_ready
         queries = {
             ':MODE:CONFIGTOOL': lambda: MODES[self.mode],
-            ':MODEM:IMEI?': lambda: v['imei'],
-            ':FS:HOMESERVER:IREF?': lambda: v['hs_iref'],
-            ':FS:HOMESERVER:PORT?': lambda: v['hs_port'],
-            ':FS:HOMESERVER:ADDRESS?': lambda: v['hs_address'],
-            ':FB2:APN?': lambda: v['apn'],
-            ':DEVICE:TYPE?': lambda: v['type'],
-            ':DEVICE:HW?': lambda: v['hw'],
-            ':DEVICE:FW:STR?': lambda: v['mcu_fw'],
-            ':DEVICE:BOOTLOADER:STR?': lambda: v['mcu_bl'],
-            ':FB1:SERIAL?': lambda: v['serial'],
-            ':MODEM:BOOTLOADER:STR?': lambda: v['modem_bl'],
-            ':MODEM:FW:STR?': lambda: v['modem_fw'],
             ':FB2:SIM:SELECT?': lambda: int(v['internal_sim']),
             ':FB2:SIM:PINBANK?': lambda: ','.join('%s:%s' % p for p in self.pin_bank.items()),
             ':SIM:LOCK?': lambda: int(v['sim_lock']),
@@ -232,6 +225,8 @@ class Unit:
             ':HOMESERVER:CONNECTED?': lambda: int(registered and bool(v['hs_address'])),
             ':MODEM:IP?': lambda: v['ip'] if registered else '',
         }
+        for query, key in VALUE_QUERIES.items():
+            queries[query] = lambda key=key: v[key]
         for n in (1, 2):
             queries[':IO:AIN%d:VALUE?' % n] = lambda n=n: int(round(float(v['ain%d' % n]) * 1000000))
             queries[':FS:IO:AIN%d:SETTING?' % n] = lambda n=n: v['ain%d_setting' % n]
