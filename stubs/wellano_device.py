@@ -284,7 +284,7 @@ class Unit:
 
     # ---- file upload ----
     def upload_reply(self, rtype, counter):
-        self.send(bytes(reply_frame(rtype, counter)))
+        self.send(reply_frame(rtype, counter))
 
     def upload(self):
         """Takes an inf, then its data file, in frames; leaves at silence or at text."""

@@ -63,19 +63,24 @@ namespace velvitra.Tests
             form = Ui.Run(() => { MainForm f = new MainForm(); f.Show(); return f; });
         }
 
+        Control find(String name)
+        {
+            return form.Controls.Find(name, true)[0];
+        }
+
         public T Get<T>(String name) where T : Control
         {
-            return Ui.Run(() => (T)form.Controls.Find(name, true)[0]);
+            return Ui.Run(() => (T)find(name));
         }
 
         public String Text(String name)
         {
-            return Ui.Run(() => form.Controls.Find(name, true)[0].Text);
+            return Ui.Run(() => find(name).Text);
         }
 
         public bool Visible(String name)
         {
-            return Ui.Run(() => form.Controls.Find(name, true)[0].Visible);
+            return Ui.Run(() => find(name).Visible);
         }
 
         public void Do(Action<MainForm> action)
@@ -90,17 +95,17 @@ namespace velvitra.Tests
 
         public void Click(String name)
         {
-            Ui.Run(() => { ((Button)form.Controls.Find(name, true)[0]).PerformClick(); return 0; });
+            Ui.Run(() => { ((Button)find(name)).PerformClick(); return 0; });
         }
 
         public void Type(String name, String text)
         {
-            Ui.Run(() => form.Controls.Find(name, true)[0].Text = text);
+            Ui.Run(() => find(name).Text = text);
         }
 
         public void Check(String name, bool value)
         {
-            Ui.Run(() => ((CheckBox)form.Controls.Find(name, true)[0]).Checked = value);
+            Ui.Run(() => ((CheckBox)find(name)).Checked = value);
         }
 
         /// <summary>
