@@ -1,6 +1,3 @@
-using System.Windows.Forms;
-using Ionic.Zip;
-
 namespace velvitra
 {
     /// <summary>

@@ -355,7 +355,7 @@ namespace velvitra
                 if (test1 != null)
                 {
                     RestartWatch.Restart();
-                    string test = System.Text.Encoding.UTF8.GetString(test1, 0, test1.Length);
+                    string test = Encoding.UTF8.GetString(test1, 0, test1.Length);
                     if (test == null) { continue; }
 
                     m_Form1.BeginInvoke(m_Form1.m_DelegatFirmwareUpdatePrintout, test);

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Text;
 using System.Diagnostics;
 using System.IO.Ports;
-using System.Windows.Forms;
 using System.Threading;
 
 namespace velvitra

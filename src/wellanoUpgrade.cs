@@ -1,5 +1,4 @@
 using System;
-using System.Linq;
 using System.Text;
 using System.Windows.Forms;
 using System.IO.Ports;
@@ -299,7 +298,7 @@ namespace velvitra
                         case UpdateState.waitingForStartup:
                             byte[] r = portReadLine(100);
                             // The banner line is read with its "\r\n", so the match includes it.
-                            if ((r != null) && System.Text.Encoding.UTF8.GetString(r, 0, r.Length).Contains("BL: Waiting for serial data...\r\n"))
+                            if ((r != null) && Encoding.UTF8.GetString(r, 0, r.Length).Contains("BL: Waiting for serial data...\r\n"))
                             {
                                 m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "WELLANO LTE detected:\r\n", false);
                                 state = UpdateState.checkVersions;
