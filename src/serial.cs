@@ -48,7 +48,7 @@ namespace velvitra
                 if (_port != null && _port.IsOpen)
                     _port.Close();
             }
-            catch (Exception e) { }
+            catch (Exception) { }
         }
 
         public void DiscardInBuffer()
@@ -153,7 +153,7 @@ namespace velvitra
             UInt64 value = SendParseUint64(cmd, timeout_ms);
             // Range is checked before the cast, which would otherwise truncate silently, e.g.
             // 65536 becoming 0.
-            if (value > 0xFFFF)  
+            if (value > UInt16.MaxValue)  
                 throw new InvalidResponseException(String.Format("InvalidResponseException: TX: {0} RX: {1}", cmd, value.ToString()));
             return (UInt16)value;
         }
@@ -161,7 +161,7 @@ namespace velvitra
         public UInt32 SendParseUint32(String cmd, int timeout_ms)
         { 
             UInt64 value = SendParseUint64(cmd, timeout_ms);
-            if (value > 0xFFFFFFFF)  
+            if (value > UInt32.MaxValue)  
                 throw new InvalidResponseException(String.Format("InvalidResponseException: TX: {0} RX: {1}", cmd, value.ToString()));
             return (UInt32)value;
         }
@@ -169,7 +169,7 @@ namespace velvitra
         public Int32 SendParseInt32(String cmd, int timeout_ms)
         { 
             Int64 value = SendParseInt64(cmd, timeout_ms);
-            if (value > 2147483647 || value < -2147483648)  
+            if (value > Int32.MaxValue || value < Int32.MinValue)  
                 throw new InvalidResponseException(String.Format("InvalidResponseException: TX: {0} RX: {1}", cmd, value.ToString()));
             return (Int32)value;
         }
@@ -257,7 +257,6 @@ namespace velvitra
             if (!isPortOpen())
                 return null;
             Stopwatch watch = Stopwatch.StartNew();
-            watch.Start();
 
             int bytelen = 4096;
             byte[] bytebuffer = new byte[bytelen];
@@ -305,8 +304,7 @@ namespace velvitra
         /// </summary>
         public String ReadLine(int timeout_ms)
         {
-            byte[] bytebuffer;
-            bytebuffer = ReadBytes(timeout_ms, timeout_ms, true, 0);
+            byte[] bytebuffer = ReadBytes(timeout_ms, timeout_ms, true, 0);
             if (bytebuffer == null)
                 return null;
             String str = Encoding.UTF8.GetString(bytebuffer, 0, bytebuffer.Length);
