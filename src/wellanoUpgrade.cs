@@ -74,14 +74,14 @@ namespace velvitra
             {
                 for (int i = 0; i < count; i++)
                 {
-                    bfr[4 + i] = (byte)(payload[i]);
+                    bfr[4 + i] = payload[i];
                 }
             }
-            UInt32 c1 = crc32.Crc32_CalcBuf(bfr, 0, 4u + count);
-            bfr[4 + count] = (byte)(c1 >> 24);
-            bfr[5 + count] = (byte)(c1 >> 16);
-            bfr[6 + count] = (byte)(c1 >> 8);
-            bfr[7 + count] = (byte)(c1);
+            UInt32 crc = crc32.Crc32_CalcBuf(bfr, 0, 4u + count);
+            bfr[4 + count] = (byte)(crc >> 24);
+            bfr[5 + count] = (byte)(crc >> 16);
+            bfr[6 + count] = (byte)(crc >> 8);
+            bfr[7 + count] = (byte)(crc);
             bfr[8 + count] = 3;
             // Drops bytes that arrived before this request, so they are not taken as its reply.
             _port.DiscardInBuffer();
@@ -98,8 +98,7 @@ namespace velvitra
             decodedPacket packet = new decodedPacket();
             packet.state = dState.SOH;
 
-            Stopwatch timer = System.Diagnostics.Stopwatch.StartNew();
-            timer.Start();
+            Stopwatch timer = Stopwatch.StartNew();
             byte[] reads = new byte[1];
 
             do
@@ -129,8 +128,7 @@ namespace velvitra
         /// </summary>
         private byte[] portReadLine(int timeout)
         {
-            Stopwatch timer = System.Diagnostics.Stopwatch.StartNew();
-            timer.Start();
+            Stopwatch timer = Stopwatch.StartNew();
             byte[] bfr = new byte[4096];
             int c = 0;
             do
@@ -168,19 +166,19 @@ namespace velvitra
 
         /// <summary>
         /// Feeds one byte into the frame decoder. Any byte that does not fit the expected field
-        /// leaves decodeState at SOH, which drops the frame. It returns true only on a valid ETX
+        /// leaves nextState at SOH, which drops the frame. It returns true only on a valid ETX
         /// with a matching CRC.
         /// </summary>
         private Boolean decodePacket(byte value, decodedPacket _packet)
         {
             Boolean pReady = false;
-            dState decodeState = dState.SOH;
+            dState nextState = dState.SOH;
 
             switch (_packet.state)
             {
                 case dState.SOHINV:
                     if (value == 254)
-                    { decodeState = dState.PL; }
+                    { nextState = dState.PL; }
 
                     break;
                 case dState.PL:
@@ -189,7 +187,7 @@ namespace velvitra
                     {
                         _packet.payLoadLength = value;
                         _packet.payload = new byte[value];
-                        decodeState = dState.TYPE;
+                        nextState = dState.TYPE;
                     }
                     break;
                 case dState.TYPE:
@@ -198,40 +196,40 @@ namespace velvitra
                     // A zero-length payload skips straight to the CRC bytes.
                     if (_packet.payLoadLength > 0)
                     {
-                        decodeState = dState.PAYLOAD;
+                        nextState = dState.PAYLOAD;
                     }
                     else
                     {
-                        decodeState = dState.CRC3;
+                        nextState = dState.CRC3;
                     }
                     break;
                 case dState.PAYLOAD:
-                    decodeState = dState.PAYLOAD;
+                    nextState = dState.PAYLOAD;
                     // Keeps the write index inside the 255-byte limit.
                     if (_packet.pIndex < MAXPAYLOADCOUNT)
                     {
                         _packet.payload[_packet.pIndex++] = value;
                         if (_packet.pIndex == _packet.payLoadLength)
                         {
-                            decodeState = dState.CRC3;
+                            nextState = dState.CRC3;
                         }
                     }
                     break;
                 case dState.CRC3:
                     _packet.pcrc = (UInt32)value << 24;
-                    decodeState = dState.CRC2;
+                    nextState = dState.CRC2;
                     break;
                 case dState.CRC2:
                     _packet.pcrc += (UInt32)value << 16;
-                    decodeState = dState.CRC1;
+                    nextState = dState.CRC1;
                     break;
                 case dState.CRC1:
                     _packet.pcrc += (UInt32)value << 8;
-                    decodeState = dState.CRC0;
+                    nextState = dState.CRC0;
                     break;
                 case dState.CRC0:
                     _packet.pcrc += value;
-                    decodeState = dState.ETX;
+                    nextState = dState.ETX;
                     break;
                 case dState.ETX:
                     // ccrc holds the running uninverted value. It is inverted here before being
@@ -246,23 +244,23 @@ namespace velvitra
 
             }
             /* If we detect a faulty packet frame, reset statemachine */
-            if ((_packet.state != dState.ETX) && (_packet.state != dState.SOH) && (decodeState == dState.SOH))
+            if ((_packet.state != dState.ETX) && (_packet.state != dState.SOH) && (nextState == dState.SOH))
             {
                 // Reported only when a frame in progress is dropped. A completed frame and idle
                 // bytes before a start byte are not reported.
                 m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "Packet frame error\r\n",false);
             }
 
-            _packet.state = decodeState;
+            _packet.state = nextState;
 
             // A byte of 1 while at SOH starts a new frame and restarts the CRC. A 1 that breaks a
             // frame therefore also begins the next one.
-            if ((decodeState == dState.SOH) && (value == 1))
+            if ((nextState == dState.SOH) && (value == 1))
             {
                 _packet.ccrc = crc32.Crc32_CalcChar(value, 0xFFFFFFFF);
                 _packet.state = dState.SOHINV;
             }
-            else if (decodeState <= dState.CRC3)
+            else if (nextState <= dState.CRC3)
                 _packet.ccrc = crc32.Crc32_CalcChar(value, _packet.ccrc);
             return pReady;
         }
@@ -274,7 +272,7 @@ namespace velvitra
         /// </summary>
         private void workerEntry()
         {
-            ByteData bf;
+            ByteData block;
             FirmwareFile currentFile = null;
             UInt16 blockNo = 0;
             int attempts = 0;
@@ -296,9 +294,9 @@ namespace velvitra
                             break;
 
                         case UpdateState.waitingForStartup:
-                            byte[] r = portReadLine(100);
+                            byte[] line = portReadLine(100);
                             // The banner line is read with its "\r\n", so the match includes it.
-                            if ((r != null) && Encoding.UTF8.GetString(r, 0, r.Length).Contains("BL: Waiting for serial data...\r\n"))
+                            if ((line != null) && Encoding.UTF8.GetString(line, 0, line.Length).Contains("BL: Waiting for serial data...\r\n"))
                             {
                                 m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "WELLANO LTE detected:\r\n", false);
                                 state = UpdateState.checkVersions;
@@ -425,8 +423,8 @@ namespace velvitra
                             }
 
                             //Get next block and send
-                            bf = currentFile.getBlock(currentFile.fileType, blockNo);
-                            if (bf == null)
+                            block = currentFile.getBlock(currentFile.fileType, blockNo);
+                            if (block == null)
                             {
                                 m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "OK.\r\nWriting header...", false);
                                 attempts = 3;
@@ -435,7 +433,7 @@ namespace velvitra
                             }
                             // The block must be at most 255 bytes, or the length byte wraps. The
                             // reply must echo the first three bytes of this block.
-                            sendPacket((byte)pType.Write, bf.data, (byte)bf.data.Length);
+                            sendPacket((byte)pType.Write, block.data, (byte)block.data.Length);
                             response = portReadPacket(3000);
                             if (response == null)
                             {
@@ -444,7 +442,7 @@ namespace velvitra
                                 // next pass.
                                 break;
                             }
-                            if ((response.type != (0x80 + (byte)pType.Write)) || (response.payload.Length != 3) || (response.payload[0] != bf.data[0]) || (response.payload[1] != bf.data[1]) || (response.payload[2] != bf.data[2]))
+                            if ((response.type != (0x80 + (byte)pType.Write)) || (response.payload.Length != 3) || (response.payload[0] != block.data[0]) || (response.payload[1] != block.data[1]) || (response.payload[2] != block.data[2]))
                             {
                                 m_Form1.BeginInvoke(m_Form1.m_DelegateDebugPrintout, "\r\nInvalid response from write flash-request.\r\n", false);
                                 break;
@@ -462,8 +460,8 @@ namespace velvitra
                                 break;
                             }
 
-                            byte[] bb = currentFile.header.toByteArray();
-                            sendPacket((byte)pType.WriteHeader, bb, (byte)bb.Length);
+                            byte[] headerBytes = currentFile.header.toByteArray();
+                            sendPacket((byte)pType.WriteHeader, headerBytes, (byte)headerBytes.Length);
                             response = portReadPacket(1000);
                             if (response == null)
                             {
@@ -537,7 +535,7 @@ namespace velvitra
             // at once.
             m_EventStopWorkerThread.Reset();
             m_EventWorkerThreadStopped.Reset();
-            workerThread = new Thread(new ThreadStart(workerEntry));
+            workerThread = new Thread(workerEntry);
             workerThread.Name = "Worker thread";
             // A background thread does not keep the process alive on exit.
             workerThread.IsBackground = true;
