@@ -348,19 +348,19 @@ namespace velvitra
             // containing "uShell: Ready" counts as success; abort or silence reports Error.
             while (true)
             {
-                byte[] test1 = _serial.ReadBytes(SERIAL_ACK_TIMEOUT, SERIAL_CHARACTER_TIMEOUT, true, 0);
+                byte[] received = _serial.ReadBytes(SERIAL_ACK_TIMEOUT, SERIAL_CHARACTER_TIMEOUT, true, 0);
 
                 if (abortCommand == true) { break; }
 
-                if (test1 != null)
+                if (received != null)
                 {
                     RestartWatch.Restart();
-                    string test = Encoding.UTF8.GetString(test1, 0, test1.Length);
-                    if (test == null) { continue; }
+                    string text = Encoding.UTF8.GetString(received, 0, received.Length);
+                    if (text == null) { continue; }
 
-                    m_Form1.BeginInvoke(m_Form1.m_DelegatFirmwareUpdatePrintout, test);
+                    m_Form1.BeginInvoke(m_Form1.m_DelegatFirmwareUpdatePrintout, text);
 
-                    if (!test.Contains("uShell: Ready"))
+                    if (!text.Contains("uShell: Ready"))
                     {
                         continue;
                     }
@@ -465,7 +465,7 @@ namespace velvitra
         {
             // "\\n" puts a backslash and 'n' into the text sent over RS485, followed by a real CR
             // LF that ends the command. "hh" is 12-hour time.
-            _serial.SendWaitOK($":RS485:TRANSMIT {DateTime.Now.ToString("hh:mm:ss")} TESTING RS485-PORT, SN={device.SerialNum.ToString()}\\n\r\n", SHORT_TIMEOUT);
+            _serial.SendWaitOK($":RS485:TRANSMIT {DateTime.Now.ToString("hh:mm:ss")} TESTING RS485-PORT, SN={device.SerialNum}\\n\r\n", SHORT_TIMEOUT);
         }
         private void readIO(gsedevice device)
         {
@@ -486,10 +486,10 @@ namespace velvitra
             device.inputs.din1_freq = _serial.SendParseUint32(":IO:DIN1:FREQ?\r\n", SHORT_TIMEOUT) / 1000.0;
             device.inputs.din2_freq = _serial.SendParseUint32(":IO:DIN2:FREQ?\r\n", SHORT_TIMEOUT) / 1000.0;
             device.inputs.din3_freq = _serial.SendParseUint32(":IO:DIN3:FREQ?\r\n", SHORT_TIMEOUT) / 1000.0;
-            device.outputs.dout1_value = _serial.SendParseUint32(":IO:DOUT1:VALUE?\r\n", SHORT_TIMEOUT) == 1 ? true : false;
-            device.outputs.dout2_value = _serial.SendParseUint32(":IO:DOUT2:VALUE?\r\n", SHORT_TIMEOUT) == 1 ? true : false;
-            device.outputs.dout3_value = _serial.SendParseUint32(":IO:DOUT3:VALUE?\r\n", SHORT_TIMEOUT) == 1 ? true : false;
-            device.outputs.dout4_value = _serial.SendParseUint32(":IO:DOUT4:VALUE?\r\n", SHORT_TIMEOUT) == 1 ? true : false;
+            device.outputs.dout1_value = _serial.SendParseUint32(":IO:DOUT1:VALUE?\r\n", SHORT_TIMEOUT) == 1;
+            device.outputs.dout2_value = _serial.SendParseUint32(":IO:DOUT2:VALUE?\r\n", SHORT_TIMEOUT) == 1;
+            device.outputs.dout3_value = _serial.SendParseUint32(":IO:DOUT3:VALUE?\r\n", SHORT_TIMEOUT) == 1;
+            device.outputs.dout4_value = _serial.SendParseUint32(":IO:DOUT4:VALUE?\r\n", SHORT_TIMEOUT) == 1;
         }
 
         private void readTestmode(gsedevice device)
@@ -509,7 +509,7 @@ namespace velvitra
                 default:
                     // Only 0, 1 and 2 are known modes; any other value is reported and the state
                     // is left as it was.
-                    throw new InvalidResponseException("InvalidResponseException: TX: invalid response " + testMode.ToString() + " to :MODE:CONFIGTOOL");
+                    throw new InvalidResponseException("InvalidResponseException: TX: invalid response " + testMode + " to :MODE:CONFIGTOOL");
             }
 
 
@@ -541,20 +541,20 @@ namespace velvitra
         }
         private void readConnectionStatus(gsedevice device)
         {
-            device.registrated = _serial.SendParseUint32(":MODEM:CONNECTED?\r\n", LONG_TIMEOUT) == 1 ? true : false;
-            string[] intData = _serial.SendParseStringArray(":MODEM:CONNECTION:SIGNAL?\r\n", LONG_TIMEOUT);
+            device.registrated = _serial.SendParseUint32(":MODEM:CONNECTED?\r\n", LONG_TIMEOUT) == 1;
+            string[] signal = _serial.SendParseStringArray(":MODEM:CONNECTION:SIGNAL?\r\n", LONG_TIMEOUT);
             // The signal reply must have exactly two fields; a different count is reported but
             // does not drop the connection.
-            if (intData.Length == 2)
+            if (signal.Length == 2)
             {
-                device.RSRP = Convert.ToUInt32(intData[0]);
-                device.RSRQ = Convert.ToUInt32(intData[1]);
+                device.RSRP = Convert.ToUInt32(signal[0]);
+                device.RSRQ = Convert.ToUInt32(signal[1]);
             }
             else
             {
                 throw new InvalidResponseException("InvalidResponseException: TX: invalid length of :MODEM:CONNECTION:SIGNAL? response");
             }
-            device.connectedToServer = _serial.SendParseUint32(":HOMESERVER:CONNECTED?\r\n", LONG_TIMEOUT) == 1 ? true : false;
+            device.connectedToServer = _serial.SendParseUint32(":HOMESERVER:CONNECTED?\r\n", LONG_TIMEOUT) == 1;
 
             device.IPaddress = _serial.SendGetResultstr(":MODEM:IP?\r\n", LONG_TIMEOUT);
             if (device.IPaddress == null)
@@ -580,25 +580,25 @@ namespace velvitra
             device.config.useInternalSIM = _serial.SendParseBool(":FB2:SIM:SELECT?\r\n", LONG_TIMEOUT);
 
         
-            string[] temp = _serial.SendParseStringArray(":FB2:SIM:PINBANK?\r\n", LONG_TIMEOUT);
+            string[] pinBank = _serial.SendParseStringArray(":FB2:SIM:PINBANK?\r\n", LONG_TIMEOUT);
             
-            if (temp != null)
+            if (pinBank != null)
             {
-                foreach (var stemp in temp)
+                foreach (var entry in pinBank)
                 {
                     // Empty entries are skipped. An entry with exactly one ':' is split and the
                     // part after it is parsed as a number, which throws if it is not numeric. Any
                     // other entry is kept whole with 0.
-                    if (stemp.Length > 0)
+                    if (entry.Length > 0)
                     {
-                        string[] pinBankpair = stemp.Split(':');
+                        string[] pinBankpair = entry.Split(':');
                         if (pinBankpair.Length == 2)
                         {
                             device.config.pinBank.Add(new pinSetting(PINSTATUS.readPin, Convert.ToUInt32(pinBankpair[1]), pinBankpair[0]));
                         }
                         else
                         {
-                            device.config.pinBank.Add(new pinSetting(PINSTATUS.readPin, 0, stemp));
+                            device.config.pinBank.Add(new pinSetting(PINSTATUS.readPin, 0, entry));
                         }
                     }
                 }
@@ -634,7 +634,7 @@ namespace velvitra
             List<pinSetting> deleteList = cfg.pinBank.Where(m => (m.pinStatus == PINSTATUS.deletePin)).ToList();
             foreach (var pin in deleteList)
             {
-                _serial.SendWaitOK($":FB2:SIM:PIN {pin.ICCID},{(int)-1}\r\n", LONG_TIMEOUT);
+                _serial.SendWaitOK($":FB2:SIM:PIN {pin.ICCID},-1\r\n", LONG_TIMEOUT);
             }
             List<pinSetting> newList = cfg.pinBank.Where(m => (m.pinStatus == PINSTATUS.newPin)).ToList();
             foreach (var pin in newList)
@@ -907,7 +907,6 @@ namespace velvitra
                 }
                 Stopwatch sw = Stopwatch.StartNew();
                 
-                long temp_sw = 0;
                 // An ACK_BUSY reply means the packet was accepted but the device is not ready for
                 // the next one. Before sending more, this polls until a READY packet arrives,
                 // failing after timeout_ms counted from the ACK. Any other reply is discarded, and
@@ -915,12 +914,7 @@ namespace velvitra
                 while (isWELLANOReady == false)
                 {
 
-                    long elapsedms = sw.ElapsedMilliseconds;
-                    if (elapsedms > temp_sw + 1000)
-                    {
-                        temp_sw = elapsedms;
-                    }
-                    if (elapsedms > timeout_ms)
+                    if (sw.ElapsedMilliseconds > timeout_ms)
                     {
                         m_Form1.BeginInvoke(m_Form1.m_DelegatFirmwareUpdatePrintout, $"WELLANO timeout, no response within {(timeout_ms / 1000.0).ToString("N1")} seconds.\r\n");
                         return false;
