@@ -41,10 +41,7 @@ namespace velvitra
             return true;
         }
     }
-}
 
-namespace velvitra
-{
     public class ByteData
     {
         public byte[] data;

@@ -253,7 +253,7 @@ namespace velvitra
                     progressValue = value;
                     // Uses the panel width at the time of setting: 204 px wide and value 50 gives
                     // 100 px.
-                    pictureBar.Size = new Size((int)(((double)(panelBack.Size.Width - 4) / 100.0) * progressValue), pictureBar.Size.Height);
+                    pictureBar.Size = new Size((int)(((panelBack.Size.Width - 4) / 100.0) * progressValue), pictureBar.Size.Height);
                     textlabel1.BringToFront();
                 }
             }
