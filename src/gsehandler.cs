@@ -750,7 +750,7 @@ namespace velvitra
             while (respone.Length >= 12)
             {
                 //remove all junk before specific package begins
-                if ((respone[0] == PACKETFRAME_STX) && (respone[1] == PACKETFRAME_DLE) && (respone[11] == PACKETFRAME_ETX))
+                if ((respone[PACKETINDEX_STX] == PACKETFRAME_STX) && (respone[PACKETINDEX_DLE] == PACKETFRAME_DLE) && (respone[PACKETINDEX_ETX] == PACKETFRAME_ETX))
                 {
                     return respone;
                 }
@@ -769,7 +769,7 @@ namespace velvitra
             {
                 return false;
             }
-            return (respone[2] == PACKETTYPE_READY);
+            return (respone[PACKETINDEX_PKT_TYPE] == PACKETTYPE_READY);
         }
         private bool isAckReadyPacket(byte[] respone)
         {
@@ -777,7 +777,7 @@ namespace velvitra
             {
                 return false;
             }
-            return (respone[2] == PACKETTYPE_ACK_READY);
+            return (respone[PACKETINDEX_PKT_TYPE] == PACKETTYPE_ACK_READY);
         }
         private bool isAckBusyPacket(byte[] respone)
         {
@@ -785,7 +785,7 @@ namespace velvitra
             {
                 return false;
             }
-            return (respone[2] == PACKETTYPE_ACK_BUSY);
+            return (respone[PACKETINDEX_PKT_TYPE] == PACKETTYPE_ACK_BUSY);
         }
         private bool isErrorPacket(byte[] respone)
         {
@@ -793,7 +793,7 @@ namespace velvitra
             {
                 return false;
             }
-            return (respone[2] == PACKETTYPE_ERROR);
+            return (respone[PACKETINDEX_PKT_TYPE] == PACKETTYPE_ERROR);
         }
 
         private bool sendFile(int filetype, byte[] file, int timeout_ms)
