@@ -83,8 +83,8 @@ namespace velvitra
     {
         public const int BLOCKSIZE = 128;
         public FirmwareHeader header = new FirmwareHeader();
-        public COM_FTYPE fileType;
-        public UInt32 version;
+        public COM_FTYPE fileType { get { return header.type; } }
+        public UInt32 version { get { return header.version; } }
         private byte[] image;
 
         public FirmwareFile(byte[] content)
@@ -101,8 +101,6 @@ namespace velvitra
                 throw new System.IO.InvalidDataException("Unknown image type " + content[0]);
             if (header.length != image.Length || header.crc != crc32.Crc32_CalcBuf(image, 0, (uint)image.Length))
                 throw new System.IO.InvalidDataException("Header does not match the image (length or CRC)");
-            fileType = header.type;
-            version = header.version;
         }
 
         private static UInt32 readUInt32(byte[] b, int index)
